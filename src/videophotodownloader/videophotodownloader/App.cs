@@ -1,0 +1,30 @@
+using Xamarin.Forms;
+
+namespace videophotodownloader
+{
+    public class App : Application
+    {
+        public App()
+        {
+            videophotodownloader.MainPage main_page = new videophotodownloader.MainPage();
+            // Here is how you instantiate your custom page from code!
+
+            MainPage = main_page;
+        }
+
+        protected override void OnStart()
+        {
+            // Handle when your app starts
+        }
+
+        protected override void OnSleep()
+        {
+            // Handle when your app sleeps
+        }
+
+        protected override void OnResume()
+        {
+            // Handle when your app resumes
+        }
+    }
+}
