@@ -8,6 +8,7 @@ namespace videophotodownloader
         public MainPage()
         {
             InitializeComponent();
+            downloadPage = (DownloadPage)Children[0];
         }
 
         public DownloadPage GetDownloadPage()
