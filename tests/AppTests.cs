@@ -90,6 +90,18 @@ namespace videophotodownloader.Tests
             Assert.Equal("Error: Please enter a valid Instagram Video or Photo URL", Save("http://example.com/x"));
         }
 
+        [Fact]
+        public void SavesTheVideoOfAPageWithBothTagsAndThePhotoOfAPageWithOne()
+        {
+            Assert.Equal(Saved, Save(site + "instagram/both"));
+            AssertFormIsBack();
+            Assert.Equal(Saved, Save(site + "instagram/photo"));
+            AssertFormIsBack();
+            string saved = Path.Combine(storage, "Pictures", "SavedMedia");
+            Assert.Equal(served["/a.mp4"], File.ReadAllBytes(Assert.Single(Directory.GetFiles(saved, "video_*.mp4"))));
+            Assert.Equal(served["/a.png"], File.ReadAllBytes(Assert.Single(Directory.GetFiles(saved, "image_*.png"))));
+        }
+
         public void Dispose()
         {
             server.Stop();

@@ -125,7 +125,7 @@ namespace videophotodownloader
                     while ((readBytes = await stream.ReadAsync(buffer, 0, bytesToRead)) > 0)
                     {
                         totalBytesRead += readBytes;
-                        progessReporter.Report(new DownloadBytesProgress(urlToDownload, totalBytesRead, (int)stream.Length));
+                        progessReporter.Report(new DownloadBytesProgress(urlToDownload, totalBytesRead, int.Parse(webClient.ResponseHeaders[HttpResponseHeader.ContentLength])));
                         await Task.Yield();
                     }
                 }
