@@ -102,6 +102,15 @@ namespace videophotodownloader.Tests
             Assert.Equal(served["/a.png"], File.ReadAllBytes(Assert.Single(Directory.GetFiles(saved, "image_*.png"))));
         }
 
+        [Fact]
+        public void GivesBackTheFormAfterAUrlWithoutSchemeAndAPageWithoutMedia()
+        {
+            Assert.Equal(SaveError, Save("instagram.com/p/abc"));
+            AssertFormIsBack();
+            Assert.Equal(SaveError, Save(site + "instagram/none"));
+            AssertFormIsBack();
+        }
+
         public void Dispose()
         {
             server.Stop();

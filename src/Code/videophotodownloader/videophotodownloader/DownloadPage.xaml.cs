@@ -176,11 +176,11 @@ namespace videophotodownloader
             String MediaURL = EntryField.Text;
             if( MediaURL != null && MediaURL.Contains("instagram"))
             {
-                this.RetrieveAndDownloadMedia(MediaURL);
                 InfoLabel.Text = "Saving ...";
                 DownloadProgressBar.IsVisible = true;
                 EntryField.IsVisible = false;
                 SaveButton.IsVisible = false;
+                this.RetrieveAndDownloadMedia(MediaURL);
             }
             else
             {
