@@ -9,9 +9,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xunit;
 
-// The alert event, EXTERNAL_STORAGE and Application.Current are process-wide.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace videophotodownloader.Tests
 {
     // Drives the app as the launcher does, against Instagram-like pages served on localhost.
@@ -35,9 +32,10 @@ namespace videophotodownloader.Tests
             server.Prefixes.Add(site);
             server.Start();
             string imageTag = $"<meta property=\"og:image\" content=\"{site}a.png\" />";
-            served["/instagram/both"] = Encoding.UTF8.GetBytes($"<meta property=\"og:video\" content=\"{site}a.mp4\" />\n{imageTag}");
+            served["/instagram/both"] = Encoding.UTF8.GetBytes($"<meta property=\"og:video\" content=\"{site}a.mp4\" />{imageTag}");
             served["/instagram/photo"] = Encoding.UTF8.GetBytes(imageTag);
             served["/instagram/none"] = Encoding.UTF8.GetBytes("<html></html>");
+            served["/instagram/gone"] = Encoding.UTF8.GetBytes(imageTag.Replace(site, "http://localhost:1/"));
             served["/a.mp4"] = RandomNumberGenerator.GetBytes(25000);
             served["/a.png"] = RandomNumberGenerator.GetBytes(12000);
             Task.Run(Serve);
@@ -103,11 +101,13 @@ namespace videophotodownloader.Tests
         }
 
         [Fact]
-        public void GivesBackTheFormAfterAUrlWithoutSchemeAndAPageWithoutMedia()
+        public void GivesBackTheFormAfterAUrlWithoutSchemeAPageWithoutMediaAndAFailedDownload()
         {
             Assert.Equal(SaveError, Save("instagram.com/p/abc"));
             AssertFormIsBack();
             Assert.Equal(SaveError, Save(site + "instagram/none"));
+            AssertFormIsBack();
+            Assert.Equal(SaveError, Save(site + "instagram/gone"));
             AssertFormIsBack();
         }
 

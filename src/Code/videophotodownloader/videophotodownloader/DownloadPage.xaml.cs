@@ -62,8 +62,8 @@ namespace videophotodownloader
 
         public async Task<string> GetMediaURL(String page_url)
         {
-            String media_url_regex = "<meta property=\"og:video\" content=\"(.*)\" />";
-            String media_image_regex = "<meta property=\"og:image\" content=\"(.*)\" />";
+            String media_url_regex = "<meta property=\"og:video\" content=\"(.*?)\" />";
+            String media_image_regex = "<meta property=\"og:image\" content=\"(.*?)\" />";
             String httpResponse = string.Empty;
             String matchRegex;
             String media_url = string.Empty;
@@ -134,7 +134,7 @@ namespace videophotodownloader
             }
             catch (System.Exception)
             {
-                return null;
+                throw;
             }
         }
 
@@ -166,6 +166,11 @@ namespace videophotodownloader
             }
             catch (System.Exception e)
             {
+                InfoLabel.Text = "Paste Instagram Video or Photo URL";
+                DownloadProgressBar.IsVisible = false;
+                EntryField.IsVisible = true;
+                SaveButton.IsVisible = true;
+                await DisplayAlert("Error", "There was an error saving your Video/Photo. Please check your URL and Try Again.", "OK");
             }
         }
 
