@@ -29,7 +29,7 @@ namespace videophotodownloader
 
             public int BytesReceived { get; private set; }
 
-            public float PercentComplete => (float)BytesReceived / (float)TotalBytes;
+            public float PercentComplete => (float)BytesReceived / TotalBytes;
 
             public string Filename { get; private set; }
 
@@ -147,8 +147,7 @@ namespace videophotodownloader
                 {
                     UpdateProgressBar(args.PercentComplete);
                 };
-                var task = CreateDownloadTask(media_url, progress);
-                byte[] fileBytes = await task;
+                byte[] fileBytes = await CreateDownloadTask(media_url, progress);
                 if (mediaType == "image")
                 {
                     SaveImage(fileBytes);
