@@ -6,10 +6,8 @@ namespace videophotodownloader
     {
         public App()
         {
-            videophotodownloader.MainPage main_page = new videophotodownloader.MainPage();
             // Here is how you instantiate your custom page from code!
-
-            MainPage = main_page;
+            MainPage = new MainPage();
         }
 
         protected override void OnStart()
